@@ -1,0 +1,5 @@
+namespace WMSMobile.Models;
+
+public class MDTEntradaResponse : RespuestaServicio
+{
+}

@@ -1,0 +1,6 @@
+namespace WMSMobile.Models;
+
+public class UserInfoResponse : RespuestaServicio
+{
+    public string OperationId { get; set; }
+}

@@ -1,0 +1,1 @@
+WmsServer.Create(args).Run();
