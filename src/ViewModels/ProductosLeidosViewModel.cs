@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using CommunityToolkit.Maui.Core.Extensions;
 using WMSMobile.Models;
 using WMSMobile.Services;
 using WMSMobile.Views;
@@ -18,7 +17,7 @@ public class ProductosLeidosViewModel : BaseViewModel
     private string _scanResult;
     private string _codigo;
     private string _descripcion;
-    private ObservableCollection<TiposDeBultos> _tiposDeBulto;
+    private ObservableCollection<TiposDeBultos> _tiposDeBulto = new ObservableCollection<TiposDeBultos>();
     private string _tipoDeBulto;
     private string _posicion;
     private string _posicionDescripcion;
@@ -66,8 +65,10 @@ public class ProductosLeidosViewModel : BaseViewModel
 
         Codigo = producto.Codigo;
         Descripcion = producto.Descripcion;
-        TiposDeBulto = producto.TiposDeBulto.ToObservableCollection();
+        // Emptying the picker's list clears its choice, so a new product starts with no packaging type.
+        TiposDeBulto.Clear();
         TipoDeBulto = string.Empty;
+        producto.TiposDeBulto.ForEach(TiposDeBulto.Add);
         UtilizaLote = producto.UtilizaLote;
         UtilizaLoteTexto = producto.UtilizaLote ? "Sí" : "No";
         PropietarioCuit = producto.PropietarioCuit;
