@@ -104,5 +104,7 @@ public class JobTests(WmsServerFixture server) : PhoneTest(server)
         var screen = Run(phone, "tap Salida", "tap GRABAR MOVIMIENTO");
 
         Assert.Contains("[Alerta] Advertencia: Proceso concluído. [OK]", screen);
+        AddProduct(phone, "LECHE-500", "Lata", "A-01-01", 1, "EXIT-1");
+        Assert.Contains("Stock insuficiente", Run(phone, "tap Salida", "tap GRABAR MOVIMIENTO"));
     }
 }
