@@ -1,7 +1,6 @@
 // Stand-in for the Android phone the app runs on: it starts the app as MainApplication does, gives it a UI
 // thread, Preferences, SecureStorage and Connectivity, shows alerts and pages as text and takes commands
 // as touches. It draws nothing: a page is printed as the views a user would read.
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Text;
@@ -176,11 +175,13 @@ public sealed class Phone : IDisposable
             if (string.IsNullOrEmpty(label))
                 continue;
             foreach (var candidate in new[] { label, label.TrimEnd('.') })
-                if (text == candidate || text.StartsWith(candidate + " ", StringComparison.OrdinalIgnoreCase))
+                if (text.Equals(candidate, StringComparison.OrdinalIgnoreCase) || text.StartsWith(candidate + " ", StringComparison.OrdinalIgnoreCase))
                     return (view, text[Math.Min(text.Length, candidate.Length + 1)..]);
         }
-        throw new InvalidOperationException($"No hay \"{text}\" en esta pantalla.");
+        throw NotOnScreen(text);
     }
+
+    static InvalidOperationException NotOnScreen(string text) => new($"No hay \"{text}\" en esta pantalla.");
 
     void Type(string text, bool pressReturn)
     {
@@ -199,8 +200,8 @@ public sealed class Phone : IDisposable
         if (radio != null)
             radio.IsChecked = true;
         else
-            Find<Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase))
-                ?.SendClicked();
+            (Find<Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase))
+                ?? throw NotOnScreen(text)).SendClicked();
     }
 
     void Pick(string text)
@@ -215,7 +216,7 @@ public sealed class Phone : IDisposable
         var camera = Find<CameraBarcodeReaderView>().FirstOrDefault();
         if (camera is null)
         {
-            Print("No hay cámara en esta pantalla.");
+            Print($"! {NotOnScreen("Cámara").Message}");
             return;
         }
         var label = new BarcodeWriterPixelData
