@@ -17,7 +17,6 @@ public class ProductosLeidosViewModel : BaseViewModel
     private string _scanResult;
     private string _codigo;
     private string _descripcion;
-    private ObservableCollection<TiposDeBultos> _tiposDeBulto = new ObservableCollection<TiposDeBultos>();
     private string _tipoDeBulto;
     private string _posicion;
     private string _posicionDescripcion;
@@ -216,18 +215,10 @@ public class ProductosLeidosViewModel : BaseViewModel
             OnPropertyChanged(nameof(Descripcion));
         }
     }
-    public ObservableCollection<TiposDeBultos> TiposDeBulto
-    {
-        get
-        {
-            return _tiposDeBulto;
-        }
-        set
-        {
-            _tiposDeBulto = value;
-            OnPropertyChanged(nameof(TiposDeBulto));
-        }
-    }
+    /// <summary>
+    /// The picker's items: one list for the page's lifetime, emptied and filled for each product read.
+    /// </summary>
+    public ObservableCollection<TiposDeBultos> TiposDeBulto { get; } = new ObservableCollection<TiposDeBultos>();
     public string TipoDeBulto
     {
         get

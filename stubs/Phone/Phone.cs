@@ -156,7 +156,7 @@ public sealed class Phone : IDisposable
                 Entry entry => $"[{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]",
                 Button button => $"<{button.Text}>",
                 Switch toggle => $"Interruptor: {(toggle.IsToggled ? "sí" : "no")}",
-                Picker picker => $"{{{picker.Title} {picker.SelectedItem switch { null => "", _ => picker.Items[picker.SelectedIndex] }}}}",
+                Picker picker => $"{{{picker.Title} {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}}}",
                 RadioButton radio => $"({(radio.IsChecked ? "x" : " ")}) {radio.Content}",
                 CameraBarcodeReaderView camera => $"[Cámara{(camera.IsDetecting ? ": buscando código" : "")}]",
                 _ => null
