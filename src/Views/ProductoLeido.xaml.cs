@@ -27,8 +27,9 @@ public partial class ProductoLeido : ContentPage
         LimpiarPropiedades();
         txtCodigoLeido.Focus();
         // The text is set only after the fields are cleared, because clearing Lectura would
-        // otherwise wipe the scanned code through its binding to this entry.
+        // otherwise wipe the scanned code through its binding to this entry. A scan result is used once.
         txtCodigoLeido.Text = _scanResult;
+        _scanResult = null;
         // This runs the lookup on every appearance. When no scan result was passed, it gets an
         // empty or null code.
         _viewModel.CodigoLeidoCommand_Completed(txtCodigoLeido.Text);

@@ -42,6 +42,13 @@ public class JobTests(WmsServerFixture server) : PhoneTest(server)
 
         Assert.Contains("== Producto Leído ==", screen);
         Assert.Contains("Descripción: Leche en polvo 500 g", screen);
+
+        // Back from the list with no new scan, the page starts empty.
+        Run(phone, "pick Tipo de bulto Lata", "enter Ingrese posición B-02-03", "type Ingrese lote L-1",
+            "type Ingrese Cantidad 2", "tap AGREGAR A LA LISTA");
+        var returned = phone.Run("back");
+        Assert.Contains("[Código leído...: ]", returned);
+        Assert.DoesNotContain("Descripción: Leche", returned);
     }
 
     [Fact]
