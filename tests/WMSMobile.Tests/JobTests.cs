@@ -44,8 +44,7 @@ public class JobTests(WmsServerFixture server) : PhoneTest(server)
         Assert.Contains("Descripción: Leche en polvo 500 g", screen);
 
         // Back from the list with no new scan, the page starts empty.
-        Run(phone, "pick Tipo de bulto Lata", "enter Ingrese posición B-02-03", "type Ingrese lote L-1",
-            "type Ingrese Cantidad 2", "tap AGREGAR A LA LISTA");
+        AddProduct(phone, "LECHE-500", "Lata", "B-02-03", 2, "L-1");
         var returned = phone.Run("back");
         Assert.Contains("[Código leído...: ]", returned);
         Assert.DoesNotContain("Descripción: Leche", returned);
