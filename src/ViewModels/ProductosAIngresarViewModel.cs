@@ -57,8 +57,7 @@ public class ProductosAIngresarViewModel : BaseViewModel
         if (string.IsNullOrEmpty(tipomovimiento))
         {
             msg = "Debe seleccionar un tipo de movimiento.";
-            Page page = Shell.Current as Page;
-            await page.DisplayAlert("Error", msg, "OK");
+            await Shell.Current.DisplayAlert("Error", msg, "OK");
         }
         else
         {
@@ -85,8 +84,7 @@ public class ProductosAIngresarViewModel : BaseViewModel
             // error.
             if (code == HttpStatusCode.Created)
             {
-                Page page = Shell.Current as Page;
-                await page.DisplayAlert("Advertencia", "Proceso concluído.", "OK");
+                await Shell.Current.DisplayAlert("Advertencia", "Proceso concluído.", "OK");
                 // The current page is captured before navigating so it can be removed afterwards,
                 // leaving ProductoLeido without this page behind it in the back stack.
                 var bar = Shell.Current.Navigation.NavigationStack.LastOrDefault();
@@ -96,8 +94,7 @@ public class ProductosAIngresarViewModel : BaseViewModel
 
             else
             {
-                Page page = Shell.Current as Page;
-                await page.DisplayAlert("Error", msg, "OK");
+                await Shell.Current.DisplayAlert("Error", msg, "OK");
             }
         }
     }

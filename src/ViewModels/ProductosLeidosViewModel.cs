@@ -57,8 +57,7 @@ public class ProductosLeidosViewModel : BaseViewModel
         ProductoResponse producto = await _service.GetProductoAsync(App.UserName, App.OperationId, codigo);
         if (!string.IsNullOrEmpty(producto.Message))
         {
-            Page page = Shell.Current as Page;
-            await page.DisplayAlert("Error", producto.Message, "OK");
+            await Shell.Current.DisplayAlert("Error", producto.Message, "OK");
             return;
         }
 
@@ -84,8 +83,7 @@ public class ProductosLeidosViewModel : BaseViewModel
         PosicionResponse posicion = await _service.GetPosicionAsync(App.UserName, App.OperationId, Posicion);
         if (!string.IsNullOrEmpty(posicion.Message))
         {
-            Page page = Shell.Current as Page;
-            await page.DisplayAlert("Error", posicion.Message, "OK");
+            await Shell.Current.DisplayAlert("Error", posicion.Message, "OK");
         }
         else
         {
@@ -97,8 +95,7 @@ public class ProductosLeidosViewModel : BaseViewModel
     {
         if (!DatosValidos)
         {
-            Page page = Shell.Current as Page;
-            await page.DisplayAlert("Error", ValidationErrors, "OK");
+            await Shell.Current.DisplayAlert("Error", ValidationErrors, "OK");
             return;
         }
 
