@@ -87,9 +87,9 @@ public class ProductosAIngresarViewModel : BaseViewModel
                 await Shell.Current.DisplayAlert("Advertencia", "Proceso concluído.", "OK");
                 // The current page is captured before navigating so it can be removed afterwards,
                 // leaving ProductoLeido without this page behind it in the back stack.
-                var bar = Shell.Current.Navigation.NavigationStack.LastOrDefault();
+                var paginaActual = Shell.Current.Navigation.NavigationStack.LastOrDefault();
                 await Shell.Current.GoToAsync("ProductoLeido", false);
-                Shell.Current.Navigation.RemovePage(bar);
+                Shell.Current.Navigation.RemovePage(paginaActual);
             }
 
             else

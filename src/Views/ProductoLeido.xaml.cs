@@ -51,10 +51,10 @@ public partial class ProductoLeido : ContentPage
     private void TBPicker_SelectedIndexChanged(object sender, EventArgs e)
     {
         // This is null when the picker has no selection, and then the current TipoDeBulto is kept.
-        var picker = TBPicker.SelectedItem as TiposDeBultos;
-        if (picker != null)
+        var tipoDeBulto = TBPicker.SelectedItem as TiposDeBultos;
+        if (tipoDeBulto != null)
         {
-            _viewModel.TipoDeBulto = picker.Descripcion;
+            _viewModel.TipoDeBulto = tipoDeBulto.Descripcion;
         }
     }
 }
