@@ -52,8 +52,7 @@ public class ProductosAIngresarViewModel : BaseViewModel
     private async void GrabarMovimientoButtonCommand_Clicked(object obj)
     {
         string msg = "";
-        string tipomovimiento = "";
-        tipomovimiento = SelectedRadioButton;
+        string tipomovimiento = SelectedRadioButton;
         if (string.IsNullOrEmpty(tipomovimiento))
         {
             msg = "Debe seleccionar un tipo de movimiento.";
@@ -103,14 +102,12 @@ public class ProductosAIngresarViewModel : BaseViewModel
     {
         DtoMDTEntradaRequest dto = new DtoMDTEntradaRequest();
         DateTime fecha = DateTime.Now;
-        string fechaNueva;
 
         // The date is sent as text in the Argentine culture's default format, day before month,
         // for example 05/03/2024 14:30:00. Changing the culture changes what the service receives.
         CultureInfo provider = new CultureInfo("es-AR");
-        fechaNueva = fecha.ToString(provider);
 
-        dto.Fecha = fechaNueva;
+        dto.Fecha = fecha.ToString(provider);
         // First() throws when ListaProductos is empty, so at least one product must be read before
         // saving. The owner is taken only from the first product, so every line is assumed to
         // share it.
@@ -145,12 +142,10 @@ public class ProductosAIngresarViewModel : BaseViewModel
     {
         DtoMDTSalidaRequest dto = new DtoMDTSalidaRequest();
         DateTime fecha = DateTime.Now;
-        string fechaNueva;
 
         CultureInfo provider = new CultureInfo("es-AR");
-        fechaNueva = fecha.ToString(provider);
 
-        dto.Fecha = fechaNueva;
+        dto.Fecha = fecha.ToString(provider);
         // Same rule as for entries: an empty list throws, and the owner comes from the first
         // product.
         dto.PropietarioCuit.Numero = ListaProductos.First().PropietarioCuit;
