@@ -45,7 +45,7 @@ public class BaseViewModel : INotifyPropertyChanged
         Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 
         // Indico si no hay conexión a internet
-        IsNotConnected = (Connectivity.NetworkAccess != NetworkAccess.Internet) ? true : false;
+        IsNotConnected = Connectivity.NetworkAccess != NetworkAccess.Internet;
 
         // Limpío
         ConnectionMessage = string.Empty;
@@ -67,7 +67,7 @@ public class BaseViewModel : INotifyPropertyChanged
     {
         // Anything other than NetworkAccess.Internet, including ConstrainedInternet or Local,
         // counts as not connected.
-        IsNotConnected = (e.NetworkAccess != NetworkAccess.Internet) ? true : false;
+        IsNotConnected = e.NetworkAccess != NetworkAccess.Internet;
         // IsNotConnected and ConnectionMessage are plain setters, so this handler raises no
         // PropertyChanged and bound views are not told of the change.
         if (IsNotConnected)
@@ -92,5 +92,5 @@ public class BaseViewModel : INotifyPropertyChanged
         // changed.
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
+    #endregion
 }
-#endregion
